@@ -112,8 +112,8 @@ public class AchievementsController : MonoSingleton<AchievementsController>
         // The streak only grows when the last recorded play fell on yesterday's calendar date.
         DateTime prevDate = DateTime.Today.AddDays(-1);
 
-        // LastPlayDate only changes inside this branch, so a first play or a play earlier than
-        // yesterday resets the streak without recording today.
+        // A first play or a play earlier than yesterday resets the streak and records today; a
+        // second play on the same day leaves both alone.
         if(PersistenceEngine.Instance.LastPlayDate >= prevDate && PersistenceEngine.Instance.LastPlayDate < DateTime.Today)
         {
             _stats.ConsecutiveDays += 1;
@@ -124,7 +124,6 @@ public class AchievementsController : MonoSingleton<AchievementsController>
             PersistenceEngine.Instance.StoreItemAddAchievementCounter("play_3_consecutive_days", _stats.ConsecutiveDays);
             PersistenceEngine.Instance.StoreItemAddAchievementCounter("play_7_consecutive_days", _stats.ConsecutiveDays);
 
-            // Only the 3-day item is unlocked here; the 7-day item gets progress but no unlock.
             if (_stats.ConsecutiveDays >= 3)
             {
                 if (PersistenceEngine.Instance.StoreItems["play_3_consecutive_days"].Locked)
@@ -133,11 +132,20 @@ public class AchievementsController : MonoSingleton<AchievementsController>
                     HasUnlocked = true;
                 }
             }
+            if (_stats.ConsecutiveDays >= 7)
+            {
+                if (PersistenceEngine.Instance.StoreItems["play_7_consecutive_days"].Locked)
+                {
+                    PersistenceEngine.Instance.StoreItemUnlock("play_7_consecutive_days");
+                    HasUnlocked = true;
+                }
+            }
         }
-        else
+        else if (PersistenceEngine.Instance.LastPlayDate < prevDate)
         {
             _stats.ConsecutiveDays = 0;
             PersistenceEngine.Instance.Stats = _stats;
+            PersistenceEngine.Instance.LastPlayDate = DateTime.Now;
         }
     }
 

@@ -137,6 +137,8 @@ public class GradientSwitcher : MonoSingleton<GradientSwitcher>
 
                 // SwitchPillarColors and SwitchToColors share _currentTime, so starting a new fade
                 // while one is running resets the older fade's clock as well.
+                StartCoroutine(SwitchToColors(_shuffledGradients[lastIndex].TopColor, _shuffledGradients[lastIndex].MiddleColor, _shuffledGradients[lastIndex].BottomColor,
+                    _shuffledGradients[_gradientIndex].TopColor, _shuffledGradients[_gradientIndex].MiddleColor, _shuffledGradients[_gradientIndex].BottomColor));
                 StartCoroutine(SwitchPillarColors(_shuffledPillarColors[lastIndex], _shuffledPillarColors[_gradientIndex]));
             });
         });
