@@ -283,15 +283,13 @@ public class JobTests : GameTest
         Run("wait 0.1");
         Assert.NotEqual(x, notice.transform.localPosition.x);
         Assert.NotNull(Find("UnlockImage"));
-        PlayAndCrashFromGameOver();
+        PlayAndCrash();
         Assert.NotNull(Find("UnlockNotice"));
         Assert.Null(Find("UnlockImage"));
         Run("press ButtonThemes", "press ButtonBack");
         PlayAndCrash();
         Assert.Null(Find("UnlockNotice"));
     }
-
-    private void PlayAndCrashFromGameOver() => PlayAndCrash();
 
     [Fact]
     public void J18_ProgressSurvivesARestart()
