@@ -114,7 +114,7 @@ public class Host
         s.AppendLine($"Ball: {(Scene.Ball.activeSelf ? "shown" : "hidden")} at {Scene.Ball.transform.position}, velocity {body.velocity} (speed {body.velocity.magnitude:0.00}), model {(Scene.Ball.transform.childCount > 0 ? Scene.Ball.transform.GetChild(0).name : "none")}");
         s.AppendLine($"Camera: at {Scene.MainCamera.transform.position}, field of view {Scene.MainCamera.fieldOfView:0.0}, background {Scene.MainCamera.backgroundColor}");
         var platforms = LivePlatforms();
-        s.AppendLine($"Track: {platforms.Length} platforms from z {platforms.First().transform.position.z:0.0} to {platforms.Last().transform.GetChild(2).position.z:0.0}, {Scene.Pillars.transform.childCount} pillars");
+        s.AppendLine($"Track: {platforms.Length} platforms ({platforms.Count(p => p.name.StartsWith("Progression"))} progression, {platforms.Count(p => p.name.StartsWith("Side"))} side) from z {platforms.First().transform.position.z:0.0} to {platforms.Last().transform.GetChild(2).position.z:0.0}, {Scene.Pillars.transform.childCount} pillars, {Scene.PillarField.transform.childCount} in the pillar field");
         s.AppendLine($"Sky top {Scene.Skybox.GetColor("_TopColor")}, pillars {Scene.PillarMaterial.GetColor("_Color")}, fog {RenderSettings.fogColor}");
         s.AppendLine($"Overlay: fade {Scene.FadePanel.color.a:0.00}, flash {Scene.Flash.color.a:0.00}");
         s.AppendLine($"Music: {Scene.Music.clip?.name ?? "none"} {(Scene.Music.isPlaying ? "playing" : "stopped")} at volume {Scene.Music.volume:0.00}, listener {(AudioListener.pause ? "paused" : "on")}; time scale {Time.timeScale:0.00}");
