@@ -135,7 +135,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Engine._invokes.RemoveAll(i => i.Owner == this);
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartRoutine(this, routine);
-        public void StopAllCoroutines() => Engine._routines.RemoveAll(r => r.Owner == this);
         public static void print(object message) => Debug.Log(message);
     }
 

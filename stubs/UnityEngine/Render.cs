@@ -95,7 +95,7 @@ namespace UnityEngine
     }
 
     public enum RenderTextureFormat { ARGB32 }
-    public enum TextureFormat { ARGB32, RGBA32 }
+    public enum TextureFormat { ARGB32 }
 
     public class RenderTexture : Object
     {
