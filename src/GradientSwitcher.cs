@@ -135,8 +135,7 @@ public class GradientSwitcher : MonoSingleton<GradientSwitcher>
                     _gradientIndex = 0;
                 }
 
-                // SwitchPillarColors and SwitchToColors share _currentTime, so starting a new fade
-                // while one is running resets the older fade's clock as well.
+                // SwitchToColors keeps its own clock, so the sky and pillar fades run side by side.
                 StartCoroutine(SwitchToColors(_shuffledGradients[lastIndex].TopColor, _shuffledGradients[lastIndex].MiddleColor, _shuffledGradients[lastIndex].BottomColor,
                     _shuffledGradients[_gradientIndex].TopColor, _shuffledGradients[_gradientIndex].MiddleColor, _shuffledGradients[_gradientIndex].BottomColor));
                 StartCoroutine(SwitchPillarColors(_shuffledPillarColors[lastIndex], _shuffledPillarColors[_gradientIndex]));
@@ -181,19 +180,19 @@ public class GradientSwitcher : MonoSingleton<GradientSwitcher>
     #region Private methods
     private IEnumerator SwitchToColors(Color fromTopColor, Color fromMiddleColor, Color fromBottomColor, Color toTopColor, Color toMiddleColor, Color toBottomColor)
     {
-        _currentTime = 0;
+        float currentTime = 0;
 
         // Using <= lets one frame run after the full duration, with normalizedTime near 1, so the
         // eased end value is applied.
-        while (_currentTime <= _switchTime)
+        while (currentTime <= _switchTime)
         {
-            var normalizedTime = _currentTime / _switchTime;
+            var normalizedTime = currentTime / _switchTime;
 
             _skyboxGradient.SetColor("_TopColor", Color.Lerp(fromTopColor, toTopColor, _switchEasing.Evaluate(normalizedTime)));
             _skyboxGradient.SetColor("_MiddleColor", Color.Lerp(fromMiddleColor, toMiddleColor, _switchEasing.Evaluate(normalizedTime)));
             _skyboxGradient.SetColor("_BottomColor", Color.Lerp(fromBottomColor, toBottomColor, _switchEasing.Evaluate(normalizedTime)));
 
-            _currentTime += Time.deltaTime;
+            currentTime += Time.deltaTime;
             yield return null;
         }
     }

@@ -170,7 +170,10 @@ public class JobTests : GameTest
         Assert.Contains("GameplayScreen/PickupScore: +1", Show());
         Run("wait 1");
         Assert.Equal(0f, Host.Scene.Flash.color.a);
-        Assert.NotEqual(sky, Host.Scene.Skybox.GetColor("_TopColor"));
+        Color top = Host.Scene.Skybox.GetColor("_TopColor");
+        Assert.NotEqual(sky, top);
+        Assert.Contains(new[] { new Color(0.2f, 0.4f, 0.9f), new Color(0.9f, 0.3f, 0.4f), new Color(0.3f, 0.8f, 0.5f) },
+            c => Math.Abs(c.r - top.r) + Math.Abs(c.g - top.g) + Math.Abs(c.b - top.b) < 0.06f);
         Assert.NotEqual(pillars, Host.Scene.PillarMaterial.GetColor("_Color"));
         Assert.Equal(RenderSettings.fogColor, Host.Scene.MainCamera.backgroundColor);
     }
