@@ -14,14 +14,11 @@ namespace DigitalRubyShared
         private static FingersScript _instance;
         private readonly List<GestureRecognizer> _gestures = new List<GestureRecognizer>();
 
-        static FingersScript() { Engine.Restarted += () => _instance = null; }
-
         public static FingersScript Instance
         {
             get
             {
                 if (_instance == null) _instance = FindObjectOfType<FingersScript>();
-                if (_instance == null) _instance = new GameObject("FingersScript").AddComponent<FingersScript>();
                 return _instance;
             }
         }
