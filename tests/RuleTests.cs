@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -75,6 +76,16 @@ public class RuleTests : GameTest
         body.velocity = new Vector3(0, -10, 10);
         Run("hit SpeedBoost", "wait 4");
         Assert.Equal(new Vector3(0, -10, 10).magnitude * 18 / 17, body.velocity.magnitude, 2);
+    }
+
+    [Fact]
+    public void ADoubleSidePairSteppingOverAProgressionCountIsFollowedByTheProgressionPlatform()
+    {
+        // A seed whose level has a double-side pair at counts 9 and 10, side by side at one height.
+        var platforms = Enumerable.Range(1, 300).Select(seed => { UnityEngine.Random.InitState(seed); return Start().LivePlatforms(); })
+            .First(p => p[8].transform.position.y == p[9].transform.position.y);
+        Assert.StartsWith("Progression", platforms[10].name);
+        Assert.Equal(3, platforms.Count(p => p.name.StartsWith("Progression")));
     }
 
     [Fact]

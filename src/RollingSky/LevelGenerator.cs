@@ -87,14 +87,14 @@ namespace RollingSky {
         private void SpawnLevel() {
             _firstPlatform = true;
             _firstProgressionPlatform = true;
+            // The progression counter restarts here so a reset begins at the same count.
+            _progressionAt = _progressionStartAt;
 
             SpawnPlatform(_startingPosition.position);
 
             // One platform is already placed at the start, so 49 more follow, each from child 2 of
             // the one before.
             int times = _amountToCreateAtStart - 1;
-            // The progression counter restarts here so a reset begins at the same count.
-            _progressionAt = _progressionStartAt;
             for (int i = 0; i < times; ++i) {
                 SpawnPlatform(_currentPlatform.transform.GetChild(2).position);
             }
@@ -127,7 +127,8 @@ namespace RollingSky {
             bool isDoubleSidePlatform = false;
             bool isProgressionPlatform = false;
 
-            if (_platformCounter == _progressionAt) {
+            // A double-side pair can step over the target; the next spawn then takes its place.
+            if (_platformCounter >= _progressionAt) {
                 go = _progressionPlatform;
                 // Doubles the target, so progression platforms come at counts 10, 20, 40, 80 with
                 // the default start.
