@@ -79,11 +79,14 @@ public class CameraController : MonoBehaviour
     private void SpeedBoost()
     {
         _shaking = true;
+        _shakeMagnitude = _originalShakeMagnitude;
 
-        // Shake fades to zero over 3 seconds, matching the boost duration; the original magnitude
-        // comes back only when the sequence completes.
+        // Shake fades to zero over 3 seconds, matching the boost duration, from the original
+        // magnitude that each boost starts at.
         DOTween.To(() => _shakeMagnitude, x => _shakeMagnitude = x, 0, 3);
 
+        // A boost still running gives way, so its completion cannot end this one's shake.
+        _sequence.Kill();
         _sequence = DOTween.Sequence();
         // The zoom-out lasts 0.7s, then a 3s interval with the 2s zoom-in joined to it, so the FOV
         // is back well before the sequence ends.

@@ -76,6 +76,7 @@ public class CameraScreenshot : MonoBehaviour
             byte[] bytes = screenShot.EncodeToPNG();
 
             File.WriteAllBytes(filename, bytes);
+            Object.Destroy(screenShot);
             _counter++;
         }
         Debug.Log("DONE Taking Screenshot");

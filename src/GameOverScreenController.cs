@@ -270,18 +270,18 @@ public class GameOverScreenController : MenuController, IInterstitialAdListener,
         MonoSingleton<GameServicesController>.Instance.ShowLeaderboard();
     }
     /// <summary>
-    /// _restarting drops repeat requests until the next OnEnable. If restart is blocked, the
-    /// request is still used up.
+    /// _restarting drops repeat requests until the next OnEnable. A request made while restart is
+    /// blocked is dropped and leaves the heartbeat that lifts the block running.
     /// </summary>
     public void ButtonRestart()
     {
         if (!_restarting)
         {
-            _restarting = true;
-            CancelInvoke();
-
             if (_allowRestart)
             {
+                _restarting = true;
+                CancelInvoke();
+
                 Disable(() =>
                 {
                     MonoSingleton<CanvasController>.Instance.TransitionToGame();

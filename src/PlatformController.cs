@@ -102,13 +102,13 @@ public class PlatformController : MonoBehaviour
 
     /// <summary>
     /// Runs on every live platform whenever the ball touches any platform; only platforms already
-    /// behind the camera, and not the one just entered, schedule their own removal.
+    /// behind the camera, and not the one just entered, schedule their own removal, once.
     /// </summary>
     private void CheckCleanup(GameObject platform)
     {
         if (platform != this.gameObject)
         {
-            if (_behindCamera && _cleanup)
+            if (_behindCamera && _cleanup && !IsInvoking("Cleanup"))
             {
                 // Invoke calls by method name, so renaming Cleanup silently stops cleanup.
                 Invoke("Cleanup", _cleanupDelay);

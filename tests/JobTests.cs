@@ -93,6 +93,10 @@ public class JobTests : GameTest
         Run("drag 100", "wait 0.5");
         Assert.DoesNotContain(Host.LivePlatforms(), platforms.Contains);
         Assert.Equal(0f, Host.LivePlatforms()[0].transform.position.y + Host.LivePlatforms()[0].transform.position.z);
+        // The pillars start afresh too, from the first gap and on the slope.
+        var pillars = Enumerable.Range(0, Host.Scene.Pillars.transform.childCount).Select(i => Host.Scene.Pillars.transform.GetChild(i).position).ToList();
+        Assert.Equal(1f, pillars.Min(p => p.z));
+        Assert.All(pillars, p => Assert.InRange(p.y, -2f - p.z * 1.43f, 9f - p.z * 1.42f));
     }
 
     [Fact]
@@ -220,9 +224,12 @@ public class JobTests : GameTest
         Assert.InRange(Ball.transform.position.z - Host.LivePlatforms()[5].transform.position.z, 0.5f, 1.2f);
         Run("hit obstacle", "wait 0.5");
         Assert.True(GameController.Instance.Playing);
-        Run("wait 3", "hit obstacle", "wait 1");
+        Run("wait 3", "hit obstacle", "wait 0.3", "drag 100", "wait 1");
         Assert.False(GameController.Instance.Playing);
         Assert.DoesNotContain("ButtonRevive", Show());
+        // A drag too soon after a revive's game over is dropped, and a later one restarts.
+        Run("drag 100", "wait 1.5");
+        Assert.True(GameController.Instance.Playing);
     }
 
     [Fact]

@@ -301,6 +301,7 @@ namespace RollingSky {
             _firstProgressionPlatform = true;
             // The progression counter is reset inside SpawnLevel.
             _platformCounter = 1;
+            _spawningBlock = false;
             foreach (GameObject pillar in _pillars) {
                 Destroy(pillar);
             }

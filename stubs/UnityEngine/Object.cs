@@ -134,6 +134,7 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, 0f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Engine._invokes.RemoveAll(i => i.Owner == this);
+        public bool IsInvoking(string methodName) => Engine._invokes.Exists(i => i.Owner == this && i.Method == methodName);
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartRoutine(this, routine);
         public static void print(object message) => Debug.Log(message);
     }
