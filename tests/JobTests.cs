@@ -12,6 +12,14 @@ public class JobTests : GameTest
     private GameObject Ball => Host.Scene.Ball;
     private Rigidbody Body => Ball.GetComponent<Rigidbody>();
 
+    /// <summary>The positions of the pillars under the parent, each checked to stand on the slope.</summary>
+    private static System.Collections.Generic.List<Vector3> PillarsOnTheSlope(GameObject parent)
+    {
+        var pillars = Enumerable.Range(0, parent.transform.childCount).Select(i => parent.transform.GetChild(i).position).ToList();
+        Assert.All(pillars, p => Assert.InRange(p.y, -2f - p.z * 1.43f, 9f - p.z * 1.42f));
+        return pillars;
+    }
+
     [Fact]
     public void J01_StartUpShowsSavedDataAndStartsServices()
     {
@@ -94,9 +102,7 @@ public class JobTests : GameTest
         Assert.DoesNotContain(Host.LivePlatforms(), platforms.Contains);
         Assert.Equal(0f, Host.LivePlatforms()[0].transform.position.y + Host.LivePlatforms()[0].transform.position.z);
         // The pillars start afresh too, from the first gap and on the slope.
-        var pillars = Enumerable.Range(0, Host.Scene.Pillars.transform.childCount).Select(i => Host.Scene.Pillars.transform.GetChild(i).position).ToList();
-        Assert.Equal(1f, pillars.Min(p => p.z));
-        Assert.All(pillars, p => Assert.InRange(p.y, -2f - p.z * 1.43f, 9f - p.z * 1.42f));
+        Assert.Equal(1f, PillarsOnTheSlope(Host.Scene.Pillars).Min(p => p.z));
     }
 
     [Fact]
@@ -398,12 +404,11 @@ public class JobTests : GameTest
     public void J24_PillarFieldFillsTheSlopeOnBothSides()
     {
         Start();
-        var pillars = Enumerable.Range(0, Host.Scene.PillarField.transform.childCount).Select(i => Host.Scene.PillarField.transform.GetChild(i).position).ToList();
+        var pillars = PillarsOnTheSlope(Host.Scene.PillarField);
         Assert.All(pillars, p => Assert.InRange(p.z, 1f, 33f));
         Assert.True(pillars.Max(p => p.z) > 27f);
         Assert.Contains(pillars, p => p.x < 0);
         Assert.Contains(pillars, p => p.x > 0);
-        Assert.All(pillars, p => Assert.InRange(p.y, -2f - p.z * 1.43f, 9f - p.z * 1.42f));
     }
 
     [Fact]
