@@ -206,12 +206,12 @@ namespace RollingSky {
                     } else {
                         // Every progression platform after the first has its last child narrowed
                         // to 0.15 in X and moved to a random X in [-0.7, 0.7].
-                        var transform = _currentPlatform.transform.GetChild(go.transform.childCount-1).localScale;
-                        transform.x = 0.15f;
-                        _currentPlatform.transform.GetChild(go.transform.childCount-1).localScale = transform;
-                        var position2 = _currentPlatform.transform.GetChild(go.transform.childCount-1).position;
-                        position2.x = Random.Range(-0.7f, 0.7f);
-                        _currentPlatform.transform.GetChild(go.transform.childCount-1).position = position2;
+                        var lastChildScale = _currentPlatform.transform.GetChild(go.transform.childCount-1).localScale;
+                        lastChildScale.x = 0.15f;
+                        _currentPlatform.transform.GetChild(go.transform.childCount-1).localScale = lastChildScale;
+                        var lastChildPosition = _currentPlatform.transform.GetChild(go.transform.childCount-1).position;
+                        lastChildPosition.x = Random.Range(-0.7f, 0.7f);
+                        _currentPlatform.transform.GetChild(go.transform.childCount-1).position = lastChildPosition;
                     }
                 }
                 
@@ -322,9 +322,9 @@ namespace RollingSky {
         /// the origin lowers Y by tan(55°) ≈ 1.43.
         /// </summary>
         private float GetYPosition() {
-            float x = 90f - _slopeAngle;
-            float x2 = _currentZPos - _originalZ;
-            float diff = x2 * Mathf.Tan(x * Mathf.Deg2Rad);
+            float angle = 90f - _slopeAngle;
+            float distance = _currentZPos - _originalZ;
+            float diff = distance * Mathf.Tan(angle * Mathf.Deg2Rad);
             return _originalY - diff;
         }
 
