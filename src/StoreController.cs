@@ -44,7 +44,7 @@ public class StoreController : MonoSingleton<StoreController> {
             PersistenceEngine.Instance.StoreItems = dictionary;
             StoreItemData storeData = PersistenceEngine.Instance.StoreItems[_items[i].AchievementID];
 
-            GameObject item = Instantiate(_itemPrefab) as GameObject;
+            GameObject item = Instantiate(_itemPrefab);
             item.transform.SetParent(_scrollTransform, false);
 
             RectTransform itemTransform = item.GetComponent<RectTransform>();
@@ -57,22 +57,22 @@ public class StoreController : MonoSingleton<StoreController> {
 
             if (_items[i].Prefab != null)
             {
-                GameObject itemPrefab = Instantiate(_items[i].Prefab) as GameObject;
+                GameObject model = Instantiate(_items[i].Prefab);
                 // Layer 5 is Unity's built-in UI layer, so the UI camera renders the model.
-                itemPrefab.layer = 5;
+                model.layer = 5;
                 // The model is scaled up by 2000 to be visible inside the canvas-sized item.
-                itemPrefab.transform.localScale = itemPrefab.transform.localScale * 2000;
-                itemPrefab.transform.SetParent(item.transform, false);
-                Color gunColor = new Color();
-                gunColor.a = 1;
-                gunColor.r = 15f / 1000f;
-                gunColor.g = 15f / 1000f;
-                gunColor.b = 15f / 1000f;
+                model.transform.localScale = model.transform.localScale * 2000;
+                model.transform.SetParent(item.transform, false);
+                Color lockedColor = new Color();
+                lockedColor.a = 1;
+                lockedColor.r = 15f / 1000f;
+                lockedColor.g = 15f / 1000f;
+                lockedColor.b = 15f / 1000f;
                 // Locked models are tinted near-black; UpdateStore sets them back to white on
                 // unlock.
                 if (storeData.Locked)
                 {
-                    itemPrefab.GetComponent<MeshRenderer>().material.color = gunColor;
+                    model.GetComponent<MeshRenderer>().material.color = lockedColor;
                 }
 		        // A 3D model replaces the sprite image, so the image is hidden.
 		        item.transform.GetChild(0).GetComponent<Image>().enabled =false;
