@@ -18,10 +18,10 @@ public class AdjustFOV : MonoBehaviour
     private void Awake()
     {
         // aspect ratio of current resolution
-        float targetaspect = (float)Screen.width / (float)Screen.height;
+        float targetaspect = (float)Screen.width / Screen.height;
 
         // aspect ratio of reference camera resolution
-        float reference_aspect = (float)_referenceScreenWidth / (float)_referenceScreenHeight;
+        float reference_aspect = (float)_referenceScreenWidth / _referenceScreenHeight;
 
         //If statement only necessary if it's a user device
         if (targetaspect != reference_aspect)

@@ -284,9 +284,6 @@ public class BallController : MonoBehaviour
 
         _audioSource.PlayOneShot(_speedBoostSFX);
 
-        // originalSpeed is not used after this.
-        float originalSpeed = _rigidbody.velocity.magnitude;
-
         _boosting = true;
         // The impulse adds about 6% of the current velocity in its own direction.
         _rigidbody.AddForce(_rigidbody.velocity / 17f, ForceMode.Impulse);
